@@ -110,7 +110,7 @@ namespace BranoVex
                 // user as external.
                 Domain currDomain = Domain.GetComputerDomain();
                 string domainName = Domain.GetComputerDomain().Name.ToUpper();
-                if (domainName == Globals.GlobalVars.IxletecDOTDomainName.ToUpper())
+                if (domainName == Globals.GlobalVars.NorleLorDomainName.ToUpper())
                 {
                     Globals.GlobalVars.isNORVERIOInteral = true;
                     try
@@ -118,7 +118,7 @@ namespace BranoVex
                         string un = System.Environment.UserName.ToLower();                        
                         // Admin status depends only on whether a file named after the lower-cased
                         // login exists here.
-                        if (File.Exists(Globals.GlobalVars.IxletecDOTAdminsLocation+ un + ".txt"))
+                        if (File.Exists(Globals.GlobalVars.NorleLorAdminsLocation+ un + ".txt"))
                         {
                             Globals.GlobalVars.isNORVERIOAdmin = true;
                             Globals.GlobalVars.UserType = Globals.UserTypes.IxletecDOTInternalAdmin;
@@ -142,13 +142,13 @@ namespace BranoVex
                 else
                 {
                     Globals.GlobalVars.isNORVERIOInteral = false;
-                    Globals.GlobalVars.UserType = Globals.UserTypes.ExternaltoIxletecDOT;
+                    Globals.GlobalVars.UserType = Globals.UserTypes.ExternaltoNorleLor;
                 }
             }
             catch (Exception aE)
             {
                 Globals.GlobalVars.isNORVERIOInteral = false;
-                Globals.GlobalVars.UserType = Globals.UserTypes.ExternaltoIxletecDOT;
+                Globals.GlobalVars.UserType = Globals.UserTypes.ExternaltoNorleLor;
             }
             // The application ends when the main window closes, even if other windows are still
             // open.

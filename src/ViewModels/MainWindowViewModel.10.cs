@@ -1,5 +1,5 @@
 using BranoVex.Models;
-using ODOT.ExcelConnector;
+using excelConnector;
 using ODOTPWWrappers;
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ namespace BranoVex.ViewModels
         /// the document id, or -1 when the folder path lookup fails or an exception is thrown.
         /// alreadyExists tells whether a same-named non-sender document was found.
         /// </summary>
-        public bool importPWItem(string SourcePath, string passedFileName, int PWFolderID, out int docid, out bool alreadyExists, out Logger resultLog, bool createVersion)// passedFileName needs to be there because source path could have been renamed
+        public bool importPWItem(string SourcePath, string passedFileName, int PWFolderID, out int docid, out bool alreadyExists, out Logger resultLog, bool createVersion = false)// passedFileName needs to be there because source path could have been renamed
         {
             try
             {

@@ -18,7 +18,7 @@ using System.Text;
 using static ODOTPWWrappers.PWConstants;
 using System.Security.AccessControl;
 using System.DirectoryServices;
-using NORVERIO.Excel;
+using excelConnector;
 using System.Xml.XPath;
 using System.Runtime.CompilerServices;
 using System.IO.Compression;
@@ -155,7 +155,7 @@ namespace BranoVex.ViewModels
                 {
                     // Keeps the first run's log text, because each per-file rerun below overwrites
                     // the same log path.
-                    string origScanRefsFile = File.ReadAllText(scanrefsLogFile);
+                    string origScanRefsFile = System.IO.File.ReadAllText(scanrefsLogFile);
 
 
                     // Passes false so the first log is reported but not imported yet. The combined
@@ -333,7 +333,7 @@ namespace BranoVex.ViewModels
                         pp.Start();
                         pp.WaitForExit();
 
-                        string curScanRes = File.ReadAllText(scanrefsLogFile);
+                        string curScanRes = System.IO.File.ReadAllText(scanrefsLogFile);
                         // Appends this run's log to the kept text. The combined text replaces the
                         // log file after the loop, so the imported log holds the first run and
                         // every rerun.
@@ -363,7 +363,7 @@ namespace BranoVex.ViewModels
                     UpdateProgressBar(resString, resLogger);
 
 
-                    File.WriteAllText(scanrefsLogFile, origScanRefsFile); //replacing log file with log file for run 2
+                    System.IO.File.WriteAllText(scanrefsLogFile, origScanRefsFile); //replacing log file with log file for run 2
 
 
                     // The imported log is named "<yyyy-MM-dd
@@ -630,7 +630,7 @@ namespace BranoVex.ViewModels
             string linksSearched = "";
             string linksResoloved = "";
 
-            string[] refsLog = File.ReadAllLines(path);
+            string[] refsLog = System.IO.File.ReadAllLines(path);
             foreach (string line in refsLog)
             {
                 // Keeps the text after the first "]" on the last matching line of each kind. The
@@ -790,7 +790,7 @@ namespace BranoVex.ViewModels
             string refsSearched = "";
             string refsResolved = "";
 
-            string[] refsLog = File.ReadAllLines(path);
+            string[] refsLog = System.IO.File.ReadAllLines(path);
             foreach (string line in refsLog)
             {
                 if (line.ToUpper().Contains("SEARCHED") && line.ToUpper().Contains("REFERENCES"))

@@ -219,7 +219,7 @@ namespace BranoVex.ViewModels
         #region BackgroundWorker
 
         // Results Info Update
-        public void UpdateProgressBar(string updateProgressText, Logger newLog, bool setColor, SolidColorBrush colortoSet )
+        public void UpdateProgressBar(string updateProgressText, Logger logger, bool setColor = false, SolidColorBrush colortoSet = null)
         {
             // Invoke is synchronous, so the background task waits until the bound properties are
             // set on the UI thread. A false setColor always resets the colour to transparent.
@@ -229,9 +229,9 @@ namespace BranoVex.ViewModels
                 {
                     resultText = updateProgressText;
                 }
-                if (newLog != null)
+                if (logger != null)
                 {
-                    log.Add(newLog);
+                    log.Add(logger);
                 }
 
                 if (setColor)

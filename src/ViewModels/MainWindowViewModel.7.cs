@@ -1,7 +1,5 @@
-using BranoVex.Command;
-using BranoVex.DataAccess;
+using BranoVex.Commands;
 using BranoVex.Globals;
-using BranoVex.HelperFunctions;
 using BranoVex.Models;
 using ODOTPWWrappers;
 using System;
@@ -49,16 +47,16 @@ public bool importZipBackGroundTask(DateTime dt)
 
                     try
                     {
-                        File.Delete(TempFolder + "\\PWSession.txt");
+                        System.IO.File.Delete(TempFolder + "\\PWSession.txt");
                     }
                     catch { }
                     // The current session pointer is written to PWSession.txt in the temp folder.
-                    File.WriteAllText(TempFolder + "\\PWSession.txt", GlobalVars.SOLRIMEXAdminSessionPointer.ToString());
+                    System.IO.File.WriteAllText(TempFolder + "\\PWSession.txt", GlobalVars.SOLRIMEXAdminSessionPointer.ToString());
 
                     string getPSession = TempFolder + "\\PWSession.txt";
-                    if (File.Exists(getPSession) == true)
+                    if (System.IO.File.Exists(getPSession) == true)
                     {
-                        string test = File.ReadAllText(getPSession);
+                        string test = System.IO.File.ReadAllText(getPSession);
                         // Line breaks and spaces are stripped before the pointer text is parsed as
                         // an unsigned integer.
                         test = test.Replace("\r", "");
@@ -91,10 +89,10 @@ public bool importZipBackGroundTask(DateTime dt)
 
                 try
                 {
-                    File.Delete(TempFolder + "\\PWSession.txt");
+                    System.IO.File.Delete(TempFolder + "\\PWSession.txt");
                 }
                 catch { }
-                File.WriteAllText(TempFolder + "\\PWSession.txt", GlobalVars.SessionPointer.ToString());
+                System.IO.File.WriteAllText(TempFolder + "\\PWSession.txt", GlobalVars.SessionPointer.ToString());
             }
 
 

@@ -5,7 +5,7 @@ using BranoVex.Models;
 using System.Xml.Serialization;
 using System.IO;
 using System.IO.Compression;
-using excelConnector.Models;
+using excelConnector;
 using System.ComponentModel;
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;

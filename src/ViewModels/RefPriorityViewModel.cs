@@ -1,6 +1,5 @@
 using BranoVex.Commands;
 using BranoVex.Models;
-using BranoVex.Utilities;
 using BranoVex.Views;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

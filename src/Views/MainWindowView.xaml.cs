@@ -80,6 +80,18 @@ namespace BranoVex.Views
 			// Modal: blocks this window until the priority dialog closes.
 			refWindow.ShowDialog();
 		}
+
+		/// <summary>
+		/// Opens the About dialog
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
+		private void btnAbout_Click(object sender, RoutedEventArgs e)
+		{
+			AboutView about = new AboutView();
+			about.Owner = this;
+			about.ShowDialog();
+		}
 		#endregion
 	}
 }

@@ -1,0 +1,9 @@
+namespace BranoVex.Globals
+{
+    public enum UserTypes
+    {
+        IxletecDOTInternalAdmin,
+        IxletecDOTInternal,
+        ExternaltoNorleLor
+    }
+}

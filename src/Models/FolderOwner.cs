@@ -1,0 +1,7 @@
+namespace BranoVex.Models
+{
+    public class FolderOwner
+    {
+        public string OwnerShortName { get; set; } = "";
+    }
+}

@@ -1,0 +1,10 @@
+namespace BranoVex.Models
+{
+    public enum LogTypes
+    {
+        Message,
+        Warning,
+        Error,
+        Success
+    }
+}
