@@ -171,7 +171,7 @@ namespace BranoVex.ViewModels
                             }
 
                             // find next number
-                            prefixnum = Enumerable.Range(folderStartNum, folderStartNum + 99).Except(prefixedFolderNumbers).FirstOrDefault<int>();
+                            prefixnum = Enumerable.Range(folderStartNum, 100).Except(prefixedFolderNumbers).FirstOrDefault<int>();
 
                             // if no folder number found after the start number
                             if (prefixnum == 0)
