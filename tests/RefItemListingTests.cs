@@ -40,12 +40,14 @@ namespace BranoVex.Tests
         }
 
         [Fact]
-        public void ReceivedFolderAlreadyListedIsNotAddedTwice()
+        public void ReceivedFolderIsAddedOnlyWhenNotListedYet()
         {
+            listing.incomingRefItem = new RootSubFolder { RefDisplayName = "D" };
+            listing.RefItemReceivedCommand.Execute(null);
             listing.incomingRefItem = b;
             listing.RefItemReceivedCommand.Execute(null);
 
-            Assert.Equal("A,B,C", Order());
+            Assert.Equal("A,B,C,D", Order());
         }
 
         [Fact]
