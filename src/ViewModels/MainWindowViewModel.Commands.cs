@@ -27,7 +27,7 @@ namespace BranoVex.ViewModels
                 {
                     return false;
                 }
-                return true;
+                return !PWDSLoggedIn;
             }
         }
         /// <summary>
@@ -55,6 +55,7 @@ namespace BranoVex.ViewModels
                 if (isLOGGEDIN)
                 {
                     GlobalVars.isPWLogedIn = true;
+                    GlobalVars.isSOLRIMEXAdminPWLogedIn = false;
                     GlobalVars.PWDSHandle = PWWrappers.aaApi_GetActiveDatasource();
                     GlobalVars.PWDSName = PWWrappers.aaApi_GetActiveDatasourceName();
                     GlobalVars.PWDSDisplayName = GlobalVars.PWDSName;
@@ -132,6 +133,7 @@ namespace BranoVex.ViewModels
             selectedPIDFolderPWID = folderID;
             selectedPIDFolder = folderPath.ToString() + "\\";
             OHDOTPIDVar = Path.GetFileName(selectedPIDFolder.TrimEnd('\\'));
+            if (!gotzipIndexPIDVar) zipIndexOHDOTPIDVar = OHDOTPIDVar;
             _selectedPIDStandardsFolderName = "";
             PWRootSubFolders.Clear();
             ReferenceFolders.Clear();
@@ -214,12 +216,14 @@ namespace BranoVex.ViewModels
                 {
                     return false;
                 }
-                return PWDSLoggedIn && ValidPIDFolder && ValidZipFile;
+                return PWDSLoggedIn && ValidPIDFolder && selectedPIDFolderPWID > 0 && ValidZipFile;
             }
         }
         public async void ImportZipCommandMethod()
         {
             await ImportZipSetUpTask();
+            // The import deleted TempFolder, so the zip must be chosen and verified again.
+            ValidZipFile = false;
         }
         #endregion
 

@@ -18,7 +18,8 @@ namespace BranoVex.ViewModels
 
         /// <summary>
         /// Reads the "ProjectFolders" table on the "FolderOwners" sheet into owners keyed by the
-        /// upper-cased RootSubFolderName. Empty when no workbook is open.
+        /// upper-cased RootSubFolderName; a name listed twice keeps its first row. Empty when no
+        /// workbook is open.
         /// </summary>
         public Dictionary<string, FolderOwner> readExistingIndexfolderOwners()
         {
@@ -38,6 +39,7 @@ namespace BranoVex.ViewModels
                             for (int i = 1; i <= dts.GetLength(0); i++)
                             {
                                 string folderName = Convert.ToString((object)dts[i, 1]);
+                                if (owners.ContainsKey(folderName.ToUpper())) continue;
                                 owners[folderName.ToUpper()] = new FolderOwner { OwnerShortName = Convert.ToString((object)dts[i, 3]) };
                             }
                         }
@@ -83,7 +85,8 @@ namespace BranoVex.ViewModels
 
         /// <summary>
         /// Reads the DGNInfo.xml the background process filled into dgnData and hands it on to the
-        /// zip items. Returns false when read, true when the file is missing, empty or unreadable.
+        /// zip items. An empty file, written when the zip holds no drawings, is read as no DGN data.
+        /// Returns false when read, true when the file is missing or unreadable.
         /// </summary>
         public bool readinDGNDataXML(string folder)
         {
@@ -91,11 +94,7 @@ namespace BranoVex.ViewModels
             {
                 using (FileStream dgnXml = System.IO.File.OpenRead(folder + "DGNInfo.xml"))
                 {
-                    if (dgnXml.Length == 0)
-                    {
-                        return true;
-                    }
-                    dgnData = (FilesList)new XmlSerializer(typeof(FilesList)).Deserialize(dgnXml);
+                    dgnData = dgnXml.Length == 0 ? new FilesList() : (FilesList)new XmlSerializer(typeof(FilesList)).Deserialize(dgnXml);
                 }
             }
             catch

@@ -2,8 +2,8 @@
 // whole document-management host that this machine cannot have, so this is a plain stand-in
 // holding only the members the program calls. It answers as an empty datasource that accepts
 // sign-in and takes no changes: reads find nothing (0 rows, 0 or -1 ids, "" strings, IntPtr.Zero,
-// Guid.Empty), creates, deletes and changes fail, dialogs choose nothing, and the last error says
-// that no ProjectWise datasource is present.
+// Guid.Empty), creates, deletes and changes fail, the folder dialog chooses nothing, and the last
+// error says that no ProjectWise datasource is present.
 using System;
 using System.Text;
 
