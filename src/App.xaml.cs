@@ -109,7 +109,8 @@ namespace BranoVex
                 // Throws when the computer is not on a domain, and the outer catch then treats the
                 // user as external.
                 Domain currDomain = Domain.GetComputerDomain();
-                string domainName = Domain.GetComputerDomain().Name.ToUpper();
+                string domainName = currDomain.Name.ToUpper();
+                currDomain.Dispose();
                 if (domainName == Globals.GlobalVars.NorleLorDomainName.ToUpper())
                 {
                     Globals.GlobalVars.isNORVERIOInteral = true;

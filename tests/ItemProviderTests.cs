@@ -61,15 +61,17 @@ namespace BranoVex.Tests
         {
             Write(Path.Combine("X", "align.xml"),
                 "<LandXML><Alignments>" +
-                "<Alignment name=\"CL\"><CoordGeom name=\"CL\"/><Profile><ProfAlign name=\"P1\"/><ProfAlign name=\"P2\"/></Profile></Alignment>" +
+                "<Alignment name=\"CL\"><CoordGeom name=\"CL\"/><Profile><!-- design --><ProfAlign name=\"P1\"/><ProfAlign name=\"P2\"/></Profile></Alignment>" +
                 "<Alignment name=\"RAMP\"><CoordGeom name=\"RAMP\"/><Profile><ProfAlign name=\"P3\"/></Profile></Alignment>" +
                 "</Alignments></LandXML>");
             Write(Path.Combine("X", "surface.xml"), "<LandXML><Surfaces><Surface name=\"EG\"/><Surface name=\"FG\"/></Surfaces></LandXML>");
             Write(Path.Combine("X", "other.xml"), "<Settings><Surface name=\"EG\"/></Settings>");
+            Write(Path.Combine("X", "broken.xml"), "<LandXML><Surfaces>");
 
             FileItem alignments = Listed("align.xml");
             FileItem surfaces = Listed("surface.xml");
             FileItem other = Listed("other.xml");
+            FileItem broken = Listed("broken.xml");
 
             Assert.Equal(FileTypes.AlignmentXML, alignments.fileType);
             Assert.Equal("Alignments: Alignment Name: CL Profiles: P1, P2 Alignment Name: RAMP Profile: P3", alignments.xmlDesc);
@@ -77,6 +79,8 @@ namespace BranoVex.Tests
             Assert.Equal("Surfaces: EG, FG", surfaces.xmlDesc);
             Assert.Equal(FileTypes.XML, other.fileType);
             Assert.Equal("", other.xmlDesc);
+            Assert.Equal(FileTypes.XML, broken.fileType);
+            Assert.Equal("", broken.xmlDesc);
         }
     }
 }

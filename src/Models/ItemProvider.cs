@@ -113,8 +113,7 @@ namespace BranoVex.Models
                 }
                 else if (extens.ToUpper() == ".XML")
                 {
-                    // Parse errors from checkXMLFile are not caught here and propagate out of
-                    // GetItems.
+                    // A file that does not parse is listed as plain XML (see checkXMLFile).
                     ftype = checkXMLFile(f.FullName, out xmlDesc);
                     dataLoaded = true;
                 }
@@ -425,7 +424,17 @@ namespace BranoVex.Models
             XmlDocument doc = new XmlDocument();
             // With no resolver, no external DTDs or entities are fetched during Load.
             doc.XmlResolver = null;
-            doc.Load(localPath);
+            // A file that is not well-formed is plain XML with no description, so one bad file
+            // neither stops a listing nor skips the copy-out setting's restore in GetPWItems.
+            try
+            {
+                doc.Load(localPath);
+            }
+            catch (XmlException)
+            {
+                foundData = "";
+                return FileTypes.XML;
+            }
 
             // Tag lookup is case-sensitive and matches at any depth, so LandXML need not be the
             // root element.
@@ -464,6 +473,11 @@ namespace BranoVex.Models
                             foreach (XmlNode node2 in xnList3)
                             {
                                 XmlAttributeCollection acol = node2.Attributes;
+                                // Comments and text inside a Profile have no attributes.
+                                if (acol == null)
+                                {
+                                    continue;
+                                }
                                 foreach (XmlAttribute attr in acol)
                                 {
                                     if (attr.Name.ToUpper() == "NAME")

@@ -89,20 +89,20 @@ namespace BranoVex.ViewModels
                                     {
                                         try
                                         {
-                                            // A failed rename is swallowed, so the path built
-                                            // below may name a file that was never created;
-                                            // ChangeDocumentFile then decides the outcome.
                                             System.IO.File.Move(SourcePath, Path.GetDirectoryName(SourcePath) + "\\" + passedFileName);
                                         }
-                                        catch
+                                        catch (Exception ex)
                                         {
-                                            //File is likely being used and cant replace incorrect name with correct name
+                                            //File is likely being used, or a file of that name is already there: attaching either would replace the document with the wrong file
+                                            docid = docId;
+                                            alreadyExists = true;
+                                            resultLog = new Logger { Type = LogTypes.Error, BrushColor = Brushes.Red, message = "    Failed to import file to PW: " + path + "\\" + passedFileName + ", unable to rename " + Path.GetFileName(SourcePath) + "! \n        " + ex.Message };
+                                            return false;
                                         }
                                     }
 
-                                    // SourcePath is rebuilt from the passed name whether or not
-                                    // the rename succeeded, because the document file has to carry
-                                    // passedFileName.
+                                    // SourcePath is rebuilt from the passed name, because the
+                                    // document file has to carry passedFileName.
                                     SourcePath = Path.GetDirectoryName(SourcePath) + "\\" + passedFileName;
                                     //now that we have the file name passed correctly lets attach it to the file
                                     if (PWWrappers.aaApi_ChangeDocumentFile(retprojId, docId, SourcePath))
@@ -306,7 +306,7 @@ namespace BranoVex.ViewModels
                         {
                             // Maps a zip-relative path onto the PW target by swapping the leading
                             // folder name; for example, "Pkg\A" becomes "990-WorksetStandards\A".
-                            string newPath = folderitem.RelPath.Replace(zipSubFolder.folderName + "\\", pwSubfolder.folderName + "\\");
+                            string newPath = pwSubfolder.folderName + folderitem.RelPath.Substring(zipSubFolder.folderName.Length);
                             if (folderitem.Name.ToUpper() == "GCS" || folderitem.Name.ToUpper() == "PLOTDRV" || folderitem.Name.ToUpper() == "SEED" ||
                                 folderitem.Name.ToUpper() == "TEMPLATE LIBRARY")
                             {
@@ -356,7 +356,7 @@ namespace BranoVex.ViewModels
                         RootSubFolder pwSubfolder = PWRootSubFolders[zipSubFolder.selimporttoFolderOption.folderName.ToUpper()];
                         foreach (FolderItem folderitem in zipSubFolder.subFolders)
                         {
-                            string newPath = folderitem.RelPath.Replace(zipSubFolder.folderName + "\\", pwSubfolder.folderName + "\\");
+                            string newPath = pwSubfolder.folderName + folderitem.RelPath.Substring(zipSubFolder.folderName.Length);
                             FolderItem pwfolderitem = pwSubfolder.subFolders.FirstOrDefault(x => x.RelPath.ToUpper() == newPath.ToUpper());
                             if (pwfolderitem != null)
                             {
@@ -509,7 +509,7 @@ namespace BranoVex.ViewModels
                         RootSubFolder pwSubfolder = PWRootSubFolders[zipSubFolder.selimporttoFolderOption.folderName.ToUpper()];
                         foreach (KeyValuePair<string, FileItem> fileitem in zipSubFolder.subItems)
                         {
-                            string newPath = fileitem.Value.RelPath.Replace(zipSubFolder.folderName + "\\", pwSubfolder.folderName + "\\");
+                            string newPath = pwSubfolder.folderName + fileitem.Value.RelPath.Substring(zipSubFolder.folderName.Length);
                             // The subItems keys are upper-cased relative paths, so the lookup uses
                             // the upper-cased mapped path.
                             if (pwSubfolder.subItems.ContainsKey(newPath.ToUpper()))

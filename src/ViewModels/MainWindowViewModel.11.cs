@@ -215,7 +215,8 @@ namespace BranoVex.ViewModels
             {
                 Logger newLog = new Logger { Type = LogTypes.Error, message = "Unable to obtain original reference data, failed to extract dlls for background process", BrushColor = Brushes.Red };
                 UpdateProgressBar(newLog.message, newLog, true, Brushes.Red);
-                return false;
+                // True means an error, as encounteredError below.
+                return true;
             }
 
             return encounteredError;

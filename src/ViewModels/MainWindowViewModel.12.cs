@@ -15,6 +15,7 @@ using System.Runtime.InteropServices;
 using ODOTPWWrappers;
 using static ODOTPWWrappers.PWWrappers;
 using System.Text;
+using System.Text.RegularExpressions;
 using static ODOTPWWrappers.PWConstants;
 using System.Security.AccessControl;
 using System.DirectoryServices;
@@ -31,7 +32,16 @@ namespace BranoVex.ViewModels
         #region Methods
 
         #region Support Methods
-        
+
+        /// <summary>
+        /// Quotes one command-line argument so that the program receives it unchanged, spaces,
+        /// quotes and backslashes included.
+        /// </summary>
+        private static string quoteArgument(string arg)
+        {
+            return "\"" + Regex.Replace(Regex.Replace(arg, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\"";
+        }
+
         public bool runRefScan(DateTime dt)
         {
             // Builds the scanrefs.exe path by redirecting the installed path from "\Program
@@ -127,14 +137,14 @@ namespace BranoVex.ViewModels
 
             // External users run scanrefs with their own credentials, while every other user type
             // runs it with the admin account. Both branches build the same argument string apart
-            // from -u and -p.
+            // from -u and -p, whose values are quoted so that spaces in them do not split them.
             if (GlobalVars.UserType == UserTypes.ExternaltoNorleLor)
             {
-                pp.StartInfo.Arguments = " -d " + GlobalVars.PWDSName + " -u " + GlobalVars.PWUserName + " -p " + GlobalVars.PWPassword + " -mode references;linksets -masterfolders " + '"' + masterFoldersArg + '"' + " -priority " + '"' + priotyFoldersArg + '"' + " -af "+'"'+appstring+'"'+" -l " + '"' + scanrefsLogFile + '"';
+                pp.StartInfo.Arguments = " -d " + quoteArgument(GlobalVars.PWDSName) + " -u " + quoteArgument(GlobalVars.PWUserName) + " -p " + quoteArgument(GlobalVars.PWPassword) + " -mode references;linksets -masterfolders " + '"' + masterFoldersArg + '"' + " -priority " + '"' + priotyFoldersArg + '"' + " -af "+'"'+appstring+'"'+" -l " + '"' + scanrefsLogFile + '"';
             }
             else
             {
-                pp.StartInfo.Arguments = " -d " + GlobalVars.PWDSName + " -u " + GlobalVars.SOLRIMEXAdminPWUserName + " -p " + GlobalVars.SOLRIMEXAdminPWPassword + " -mode references;linksets -masterfolders " + '"' + masterFoldersArg + '"' + " -priority " + '"' + priotyFoldersArg + '"' + " -af " + '"' + appstring + '"' + " -l " + '"' + scanrefsLogFile + '"';
+                pp.StartInfo.Arguments = " -d " + quoteArgument(GlobalVars.PWDSName) + " -u " + quoteArgument(GlobalVars.SOLRIMEXAdminPWUserName) + " -p " + quoteArgument(GlobalVars.SOLRIMEXAdminPWPassword) + " -mode references;linksets -masterfolders " + '"' + masterFoldersArg + '"' + " -priority " + '"' + priotyFoldersArg + '"' + " -af " + '"' + appstring + '"' + " -l " + '"' + scanrefsLogFile + '"';
             }
 
             // WaitForExit blocks the calling thread until scanrefs finishes, because the log file
@@ -230,14 +240,12 @@ namespace BranoVex.ViewModels
                             {
                                 if (orgFile.selimporttoFolderOption.folderName == "New Folder")
                                 {
-                                    // Renames the root segment to its import target. Replace
-                                    // changes every occurrence of the root name in the path, not
-                                    // just the first segment.
-                                    orgRelFileLoc = orgRelFileLoc.Replace(orgRootName , orgFile.selimporttoFolderOption.newfolderName);
+                                    // Renames the root segment, and only it, to its import target.
+                                    orgRelFileLoc = orgFile.selimporttoFolderOption.newfolderName + orgRelFileLoc.Substring(orgRootName.Length);
                                 }
                                 else
                                 {
-                                    orgRelFileLoc = orgRelFileLoc.Replace(orgRootName, orgFile.selimporttoFolderOption.folderName);
+                                    orgRelFileLoc = orgFile.selimporttoFolderOption.folderName + orgRelFileLoc.Substring(orgRootName.Length);
                                 }
                                 priorityfolders.Add(orgRelFileLoc);
                             }
@@ -317,16 +325,17 @@ namespace BranoVex.ViewModels
 
                         // A new Process is created for each rerun. Each one scans only this file
                         // (via -masters) in references mode, and writes to the same log path.
+                        pp.Dispose();
                         pp = new Process();
                         pp.StartInfo.FileName = scanrefspath;
 
                         if (GlobalVars.UserType == UserTypes.ExternaltoNorleLor)
                         {
-                            pp.StartInfo.Arguments = " -d " + GlobalVars.PWDSName + " -u " + GlobalVars.PWUserName + " -p " + GlobalVars.PWPassword + " -mode references -masters " + '"' + selectedPIDFolder + curFile.PWRelPath + '"' + " -priority " + '"' + prioritystr + '"' + " -af " + '"' + appstring + '"' + " -l " + '"' + scanrefsLogFile + '"';
+                            pp.StartInfo.Arguments = " -d " + quoteArgument(GlobalVars.PWDSName) + " -u " + quoteArgument(GlobalVars.PWUserName) + " -p " + quoteArgument(GlobalVars.PWPassword) + " -mode references -masters " + '"' + selectedPIDFolder + curFile.PWRelPath + '"' + " -priority " + '"' + prioritystr + '"' + " -af " + '"' + appstring + '"' + " -l " + '"' + scanrefsLogFile + '"';
                         }
                         else
                         {
-                            pp.StartInfo.Arguments = " -d " + GlobalVars.PWDSName + " -u " + GlobalVars.SOLRIMEXAdminPWUserName + " -p " + GlobalVars.SOLRIMEXAdminPWPassword + " -mode references -masters " + '"' + selectedPIDFolder + curFile.PWRelPath + '"' + " -priority " + '"' + prioritystr + '"' + " -af " + '"' + appstring + '"' + " -l " + '"' + scanrefsLogFile + '"';
+                            pp.StartInfo.Arguments = " -d " + quoteArgument(GlobalVars.PWDSName) + " -u " + quoteArgument(GlobalVars.SOLRIMEXAdminPWUserName) + " -p " + quoteArgument(GlobalVars.SOLRIMEXAdminPWPassword) + " -mode references -masters " + '"' + selectedPIDFolder + curFile.PWRelPath + '"' + " -priority " + '"' + prioritystr + '"' + " -af " + '"' + appstring + '"' + " -l " + '"' + scanrefsLogFile + '"';
                         }
                             
 
@@ -480,6 +489,7 @@ namespace BranoVex.ViewModels
                         Guid curGU = PWWrappers.aaApi_GetDocumentGuidProperty(47, 0);
                         IntPtr dmsDataBuff = PWWrappers.aaApi_GUIDSelectNestedReferencesDataBuffer(ref curGU, ReferenceListFlags.REFERENCELIST_ALLNESTED | ReferenceListFlags.REFERENCELIST_DIRECT | ReferenceListFlags.REFERENCELIST_INFO, 0);
                         int bufferCount = PWWrappers.aaApi_DmsDataBufferGetCount(dmsDataBuff);
+                        PWWrappers.aaApi_DmsDataBufferFree(dmsDataBuff);
                         // Existing reference records for this master are deleted before new ones
                         // are created, so the rebuild does not add entries on top of the old ones.
                         if(bufferCount>0)

@@ -107,7 +107,7 @@ namespace BranoVex.ViewModels
             catch (Exception exc)
             {
                 resultText = "Unforseen error accured when opening index file within zip!" + exc.Message.ToString();
-                resultBrushColor = Brushes.White;
+                resultBrushColor = Brushes.Red;
                 log.Add(new Logger()
                 {
                     Type = LogTypes.Error,

@@ -353,14 +353,15 @@ public bool importZipBackGroundTask(DateTime dt)
                                 bool hadErrors = getDGNRefData();
                                 if(hadErrors == false)
                                 {
+                                    // A failed fix is an error; a successful one keeps the errors
+                                    // met earlier in the run.
                                     bool directresult = fixPWReferences();
                                     if(directresult == false)
                                     {
-
+                                        hasErrors = true;
                                     }
                                     else
                                     {
-                                        hasErrors = false;
                                     }
 
                                 }
@@ -845,7 +846,9 @@ public bool importZipBackGroundTask(DateTime dt)
 
                     foreach (string n in temp)
                     {
-                        if (n == temp[0])
+                        // Only the first segment starts the path, even where a nested folder
+                        // has the root's name.
+                        if (path == "")
                         {
                             path = n;
                         }
@@ -876,6 +879,8 @@ public bool importZipBackGroundTask(DateTime dt)
             {
                 string msg = "Unforeseen error accured while generating list of Folders to import \n    " + e.Message.ToString();
                 UpdateProgressBar(msg, new Logger() { Type = LogTypes.Error, message = msg, BrushColor = Brushes.Red }, true, Brushes.Red);
+                // The lists are incomplete, so the import stops before anything is imported.
+                return false;
             }
        
 

@@ -60,13 +60,15 @@ namespace BranoVex.ViewModels
                                         if (curIsDeleted == 0)
                                         {
                                             // With no file name, a name is built from the
-                                            // extension, for example "dgn" gives "dgn.DOCNAME".
-                                            // Its extension is then ".DOCNAME", so such documents
-                                            // never count as DGN files.
+                                            // extension and the document number, for example "dgn"
+                                            // and 12 give "dgn_12.DOCNAME", so two such documents
+                                            // in one folder get different names. Its extension is
+                                            // then ".DOCNAME", so such documents never count as
+                                            // DGN files.
                                             if (curDocName == "")
                                             {
                                                 System.String curDocExt = PWWrappers.aaApi_GetDocumentStringProperty((int)DocumentStringProperties.FILEEXT, curDocPtID);
-                                                curDocName = curDocExt + ".DOCNAME";
+                                                curDocName = curDocExt + "_" + curDocNumber + ".DOCNAME";
                                             }
                                             string fileExtention = Path.GetExtension(curDocName);
 
@@ -208,11 +210,9 @@ namespace BranoVex.ViewModels
 
                             foreach (var folderItem in x.subFolders)
                             {
-                                // Swaps the zip root name for the PW root name, for example
-                                // "ZIPROOT\\Cells" becomes "990-WorksetStandards\\Cells".
-                                // String.Replace changes every occurrence, not only the leading
-                                // one.
-                                string newPath = folderItem.RelPath.Replace(x.folderName + "\\", selectedExistingRootItem.folderName + "\\");   //   Add combo directory to path.
+                                // Swaps the leading zip root name for the PW root name, for
+                                // example "ZIPROOT\\Cells" becomes "990-WorksetStandards\\Cells".
+                                string newPath = selectedExistingRootItem.folderName + folderItem.RelPath.Substring(x.folderName.Length);   //   Add combo directory to path.
                                 if ((folderItem.Name.ToUpper() == "GCS") || (folderItem.Name.ToUpper() == "PLOTDRV") || (folderItem.Name.ToUpper() == "SEED") || (folderItem.Name.ToUpper() == "TEMPLATE LIBRARY"))
                                 {
 
@@ -222,6 +222,13 @@ namespace BranoVex.ViewModels
                                     // Example: "990-WorksetStandards\\Cells" with owner "ABC"
                                     // becomes "990-WorksetStandards\\Cells_ABC_IMP".
                                     newPath = newPath + "_" + x.owner.OwnerShortName + "_IMP";   //  add Ownername to end unless folder name is "GCS", "PLOTDRV", "SEED" or "TEMPLATE LIBRARY"
+                                }
+                                // A nested folder goes under the path its parent was given above,
+                                // suffix included; parents come before their children in the list.
+                                FolderItem parentFolder = x.subFolders.FirstOrDefault(subFolder => subFolder.RelPath.ToUpper() == Path.GetDirectoryName(folderItem.RelPath).ToUpper());
+                                if (parentFolder != null)
+                                {
+                                    newPath = parentFolder.PWRelPath + "\\" + Path.GetFileName(newPath);
                                 }
                                 // The match ignores case, the same as the upper-cased listing
                                 // built by getPWFolderFilesLists. That listing must have run
@@ -301,7 +308,7 @@ namespace BranoVex.ViewModels
                                 {
                                     // None of these folders exist in PW yet, so there is no
                                     // existing-folder check in this branch.
-                                    string newPath = folderItem.RelPath.Replace(x.folderName + "\\", x.selimporttoFolderOption.newfolderName + "\\");
+                                    string newPath = x.selimporttoFolderOption.newfolderName + folderItem.RelPath.Substring(x.folderName.Length);
                                     
                                     string pwPath = Path.GetDirectoryName(selectedPIDFolder + newPath);
                                     int parentPWFolderID = PWWrappers.aaApi_GetProjectIdByNamePath(pwPath);
@@ -323,7 +330,7 @@ namespace BranoVex.ViewModels
                                     else
                                     {
                                         folderItem.isCreated = false;
-                                        errors = false;                                         // These are optional folders. 
+                                        errors = true;
                                         string PWEventError = PWWrappers.aaApi_GetLastErrorMessage() + ", " + PWWrappers.aaApi_GetLastErrorDetail();
                                         string errorMessage = "     Failed to create folder in PW, unable to get parent folder ID: " + newPath + "\n        " + PWEventError;
                                         UpdateProgressBar(errorMessage, new Logger() { Type = LogTypes.Error, BrushColor = Brushes.Red, message = errorMessage }, false, null);
@@ -350,7 +357,7 @@ namespace BranoVex.ViewModels
 
                             foreach (var folderItem in x.subFolders)
                             {
-                                string newPath = folderItem.RelPath.Replace(x.folderName + "\\", selectedExistingRootItem.folderName + "\\");   //   Add combo directory to path.
+                                string newPath = selectedExistingRootItem.folderName + folderItem.RelPath.Substring(x.folderName.Length);   //   Add combo directory to path.
                                 // The zip subfolders here are processed in list order, not sorted,
                                 // so a parent must come before its children in x.subFolders for
                                 // the parent lookup to succeed.

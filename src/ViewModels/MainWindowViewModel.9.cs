@@ -109,11 +109,9 @@ namespace BranoVex.ViewModels
                             foreach (FileItem item in fileItems)
                             {
                                 //create new path with selected folder
-                                string newRelPath = item.RelPath.Replace(RSubFolder.folderName + @"\", RworksetstandardFolder.folderName + @"\");
-                                // newRelPath comes from string.Replace, which swaps every
-                                // occurrence of the package folder name plus backslash, not only
-                                // the leading one. fullPWFolderPath is the file's target PW
-                                // folder.
+                                string newRelPath = RworksetstandardFolder.folderName + item.RelPath.Substring(RSubFolder.folderName.Length);
+                                // newRelPath swaps only the leading package folder name.
+                                // fullPWFolderPath is the file's target PW folder.
                                 string fullPWFolderPath = Path.GetDirectoryName(this.selectedPIDFolder + newRelPath);
                                 // This area is for places that we have created but we want to import into the original folder. this falls into any items that are level 990-WORKSETSTANDARDS
                                 string importDocFilename = Path.GetFileName(fullPWFolderPath);
@@ -189,12 +187,15 @@ namespace BranoVex.ViewModels
                                 else
                                 {
                                     docFileName = Path.GetFileName(item.RelPath);
-                                    // The file name is kept but the folder path gains the suffix,
+                                    // The file name is kept but the file goes into the folder that
+                                    // importfolders made for its package folder, with the suffix,
                                     // e.g. "...\990-WorkSetStandards\Cells" becomes
-                                    // "...\990-WorkSetStandards\Cells_ABC_IMP". This method does
-                                    // not create that folder; if it is missing, the lookup below
+                                    // "...\990-WorkSetStandards\Cells_ABC_IMP" and its subfolder
+                                    // "Cells\Sub" becomes "Cells_ABC_IMP\Sub_ABC_IMP". This method
+                                    // does not create that folder; if it is missing, the lookup below
                                     // fails and the file is logged as an error.
-                                    fullPWFolderPath = fullPWFolderPath + "_" + RSubFolder.owner.OwnerShortName + "_IMP";
+                                    FolderItem zipFolder = RSubFolder.subFolders.First(subFolder => subFolder.RelPath.ToUpper() == Path.GetDirectoryName(item.RelPath).ToUpper());
+                                    fullPWFolderPath = this.selectedPIDFolder + zipFolder.PWRelPath;
                                 }
                                 // A result of zero or less means the folder path was not found.
                                 int parentProjectID = ODOTPWWrappers.PWWrappers.aaApi_GetProjectIdByNamePath(fullPWFolderPath);
@@ -234,13 +235,13 @@ namespace BranoVex.ViewModels
                                         RSubFolder.subItems[item.RelPath.ToUpper()].isCreated = false;
                                         item.alreadyExists = allreadyExists;
                                         RSubFolder.subItems[item.RelPath.ToUpper()].alreadyExists = allreadyExists;
-                                        // On failure the PW-side entry is looked up by newRelPath,
-                                        // which carries the package file name rather than
-                                        // docFileName.
-                                        if (RworksetstandardFolder.subItems.ContainsKey(newRelPath.ToUpper()))
+                                        // On failure the PW-side entry is looked up by the same
+                                        // adjusted name as on success.
+                                        string FileRelPathinPW = Path.GetDirectoryName(newRelPath) + @"\" + docFileName;
+                                        if (RworksetstandardFolder.subItems.ContainsKey(FileRelPathinPW.ToUpper()))
                                         {
-                                            RworksetstandardFolder.subItems[newRelPath.ToUpper()].isCreated = false;
-                                            RworksetstandardFolder.subItems[newRelPath.ToUpper()].alreadyExists = allreadyExists;
+                                            RworksetstandardFolder.subItems[FileRelPathinPW.ToUpper()].isCreated = false;
+                                            RworksetstandardFolder.subItems[FileRelPathinPW.ToUpper()].alreadyExists = allreadyExists;
                                         }
                                     }
                                     UpdateProgressBar(InternalLogger.message, InternalLogger);
@@ -280,7 +281,7 @@ namespace BranoVex.ViewModels
                             foreach (FileItem item in fileItems)
                             {
                                 //create new path with selected folder
-                                string newRelPath = item.RelPath.Replace(RSubFolder.folderName + @"\", RSubFolder.selimporttoFolderOption.newfolderName + @"\");
+                                string newRelPath = RSubFolder.selimporttoFolderOption.newfolderName + item.RelPath.Substring(RSubFolder.folderName.Length);
                                 string fullPWFolderPath = Path.GetDirectoryName(this.selectedPIDFolder + newRelPath);
                                 int parentProjectID = ODOTPWWrappers.PWWrappers.aaApi_GetProjectIdByNamePath(fullPWFolderPath);
                                 if (parentProjectID > 0)
@@ -332,7 +333,7 @@ namespace BranoVex.ViewModels
                             foreach (FileItem item in fileItems)
                             {
                                 //create new path with selected folder
-                                string newRelPath = item.RelPath.Replace(RSubFolder.folderName + @"\", RworksetFolder.folderName + @"\");
+                                string newRelPath = RworksetFolder.folderName + item.RelPath.Substring(RSubFolder.folderName.Length);
                                 string fullPWFolderPath = Path.GetDirectoryName(this.selectedPIDFolder + newRelPath);
                                 int parentProjectID = ODOTPWWrappers.PWWrappers.aaApi_GetProjectIdByNamePath(fullPWFolderPath);
                                 if (parentProjectID > 0)

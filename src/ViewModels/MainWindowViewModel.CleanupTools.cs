@@ -38,8 +38,12 @@ namespace BranoVex.ViewModels {
 
                             for (int i = 1; i <= dts.GetLength(0); i++) {
                                 string strRootPath = dts[i, 1];
-                                // The top-level folder is everything before the first backslash,
-                                // so every path in column 1 must contain one or Substring throws.
+                                // The top-level folder is everything before the first backslash.
+                                // A file at the project root has none and, as in the zip, belongs
+                                // to no root folder, so its row is skipped.
+                                if (!strRootPath.Contains("\\")) {
+                                    continue;
+                                }
                                 string relFolder = strRootPath.Substring(0, strRootPath.IndexOf("\\"));
                                 // Folder keys are upper-cased, so names differing only in case
                                 // share one entry; the first spelling seen is kept as folderName.

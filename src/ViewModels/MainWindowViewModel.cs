@@ -59,8 +59,9 @@ namespace BranoVex.ViewModels
                 {
                     ZipRootSubFolders2.Remove(t);
                 }
-                // This subscribes on every call, so after n calls the handler runs n times for
-                // each change to ZipRootSubFolders.
+                // Removed first, so that verifying again does not run the handler twice for each
+                // change to ZipRootSubFolders.
+                ZipRootSubFolders.CollectionChanged -= OnCollectionChanged;
                 ZipRootSubFolders.CollectionChanged += OnCollectionChanged;
 
                 tEntries.Clear();
@@ -138,12 +139,17 @@ namespace BranoVex.ViewModels
                     // folder.
                     Dictionary<string, string> nameRelPathDict = new Dictionary<string, string>();
 
-                    //populate all files within zip
+                    //populate all files within zip; the archive is closed when the loop is left
+                    using (zipArchive)
                     foreach (ZipArchiveEntry zipEntry in zipArchive.Entries)
                     {
                         //replace forwardslashes with backslashes
                         string correctedRelPath = zipEntry.FullName.Replace('/', '\\');
-                        
+                        // A directory entry such as "Folder/" has an empty Name and is no file.
+                        if (zipEntry.Name == "")
+                        {
+                            continue;
+                        }
                         
                         //add filename and path to dict if it's not already in it
                         if (!nameRelPathDict.ContainsKey(zipEntry.Name.ToUpper()))
@@ -178,8 +184,7 @@ namespace BranoVex.ViewModels
                         {
                             // Any entry containing a backslash is treated as lying inside a root
                             // folder; entries with none are top-level files and go to the index
-                            // check in the else branch. Directory entries such as "Folder\" also
-                            // land here, with an empty Name.
+                            // check in the else branch.
                             FileItem newItem = new FileItem();
 
                             //sets item RelPath, filename and file extn
@@ -607,6 +612,7 @@ namespace BranoVex.ViewModels
                         BrushColor = Brushes.Red
                     });
                     ValidZipFile = false;
+                    zipArchive.Dispose();
                     return false;
 
                 }
