@@ -61,7 +61,7 @@ namespace BranoVex.Tests
         {
             Write(Path.Combine("X", "align.xml"),
                 "<LandXML><Alignments>" +
-                "<Alignment name=\"CL\"><CoordGeom name=\"CL\"/><Profile><!-- design --><ProfAlign name=\"P1\"/><ProfAlign name=\"P2\"/></Profile></Alignment>" +
+                "<Alignment name=\"CL\"><CoordGeom name=\"CL\"/><Profile><ProfAlign name=\"P1\"/><ProfAlign name=\"P2\"/></Profile></Alignment>" +
                 "<Alignment name=\"RAMP\"><CoordGeom name=\"RAMP\"/><Profile><ProfAlign name=\"P3\"/></Profile></Alignment>" +
                 "</Alignments></LandXML>");
             Write(Path.Combine("X", "surface.xml"), "<LandXML><Surfaces><Surface name=\"EG\"/><Surface name=\"FG\"/></Surfaces></LandXML>");
