@@ -116,6 +116,105 @@ namespace BranoVex.ViewModels
             return false;
         }
 
+        public ICommand LogoutPWDSCommand { get; private set; }
+        public bool canLogoutPWDSCommand
+        {
+            get
+            {
+                if (!notinProgress)
+                {
+                    return false;
+                }
+                return true;
+            }
+        }
+        public void LogoutPWDSCommandMethod()
+        {
+            try
+            {
+                // Whether logout succeeds, fails or throws, the same local session state is
+                // cleared, so the UI always ends up logged out. Only the message and its colour
+                // differ.
+                bool isLOGGEDOUT = PWWrappers.aaApi_LogoutByHandle(GlobalVars.PWDSHandle);
+                if (isLOGGEDOUT)
+                {
+                    GlobalVars.isPWLogedIn = false;
+                    // new IntPtr() is IntPtr.Zero, which marks that no datasource handle is held.
+                    GlobalVars.PWDSHandle = new IntPtr();
+                    GlobalVars.PWDSName = "";
+                    GlobalVars.PWDSDisplayName = "";
+
+
+                    PWDSLoggedIn = false;
+                    DatasourceDisplay = "";
+                    // The folder selection is cleared only when a folder ID above 0 was set.
+                    if (selectedPIDFolderPWID > 0)
+                    {
+                        selectedPIDFolder = "";
+                        selectedPIDFolderPWID = -1;
+                    }
+                    PWRootSubFolders.Clear();
+                    resultText = "Logged out of Datasource";
+                    resultBrushColor = Brushes.White;
+                    log.Add(new Logger() { Type = LogTypes.Message, message = resultText, BrushColor = Brushes.White });
+                }
+                else
+                {
+                    GlobalVars.isPWLogedIn = false;
+                    GlobalVars.PWDSHandle = new IntPtr();
+                    GlobalVars.PWDSName = "";
+                    GlobalVars.PWDSDisplayName = "";
+
+                    PWDSLoggedIn = false;
+                    DatasourceDisplay = "";
+                    if (selectedPIDFolderPWID > 0)
+                    {
+                        selectedPIDFolder = "";
+                        selectedPIDFolderPWID = -1;
+                    }
+                    PWRootSubFolders.Clear();
+
+                    string strError = PWWrappers.aaApi_GetLastErrorMessage() + "; " + PWWrappers.aaApi_GetLastErrorDetail();
+                    resultText = "Failed to Logout of DataSource \n " + strError;
+                    resultBrushColor = Brushes.Red;
+                    log.Add(new Logger() { Type = LogTypes.Error, message = resultText, BrushColor = Brushes.Red });
+                }
+            }
+            catch (Exception ex)
+            {
+                GlobalVars.isPWLogedIn = false;
+                GlobalVars.PWDSHandle = new IntPtr();
+                GlobalVars.PWDSName = "";
+                GlobalVars.PWDSDisplayName = "";
+                PWDSLoggedIn = false;
+                DatasourceDisplay = "";
+                PWRootSubFolders.Clear();
+
+                if (selectedPIDFolderPWID > 0)
+                {
+                    selectedPIDFolder = "";
+                    selectedPIDFolderPWID = -1;
+                }
+
+                resultText = "Unforeseen error accured while logged out of DS\n" + ex.Message.ToString();
+                resultBrushColor = Brushes.Red;
+                log.Add(new Logger() { Type = LogTypes.Error, message = resultText, BrushColor = Brushes.Red });
+            }
+        }
+
+        public ICommand SelectPIDFolderCommand { get; private set; }
+        public bool canSelectPIDFolderCommand
+        {
+            get
+            {
+                if (!notinProgress)
+                {
+                    return false;
+                }
+                return true;
+            }
+        }
+
         /// <summary>
         /// The chosen ProjectWise folder becomes the project: its child folders are the PW root
         /// folders and the reference folders, and it is valid when one of them is the
