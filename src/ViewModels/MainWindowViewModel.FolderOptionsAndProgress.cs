@@ -290,10 +290,9 @@ namespace BranoVex.ViewModels
                 UpdateProgressBar("Failed to get ProjectWise User name \n  " + PWerrorMSG, new Logger { message = "Failed to get ProjectWise User name \n  " + PWerrorMSG, Type = LogTypes.Warning, BrushColor = Brushes.Orange }, false, null);
             }
 
-            bool ImportZipSetCompleted = false;
             // The import runs off the UI thread, and it receives the same start time that was
             // shown in the first log line.
-            ImportZipSetCompleted = await Task.Run(() => importZipBackGroundTask(dt));
+            bool ImportZipSetCompleted = await Task.Run(() => importZipBackGroundTask(dt));
 
 
             isIndeterminate = false;

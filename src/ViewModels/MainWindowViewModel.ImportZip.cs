@@ -30,10 +30,10 @@ namespace BranoVex.ViewModels
         /// </summary>
         /// <param name="dt">Time Process started</param>
         /// <returns>False if process aborted, otherwise true</returns>
-public bool importZipBackGroundTask(DateTime dt)
+        public bool importZipBackGroundTask(DateTime dt)
         {
             bool hasErrors = false;
-            bool hadSessionError = false;
+            bool sessionSet = false;
 
 
             // Non-external users run under a silently logged-in admin session. External users
@@ -43,7 +43,7 @@ public bool importZipBackGroundTask(DateTime dt)
                 if (silentAdminPWLogin())
                 {
                     //Write session pointer to file to test ownership
-                    hadSessionError = PWWrappers.aaApi_SetCurrentSession(Convert.ToUInt32(GlobalVars.SOLRIMEXAdminSessionPointer));
+                    sessionSet = PWWrappers.aaApi_SetCurrentSession(GlobalVars.SOLRIMEXAdminSessionPointer);
 
                     try
                     {
@@ -79,12 +79,12 @@ public bool importZipBackGroundTask(DateTime dt)
                 {
                     // A failed admin login leaves the session flag false, so the process aborts
                     // below with the session error message.
-                    hadSessionError = false;
+                    sessionSet = false;
                 }
             }
             else
             {
-                hadSessionError = PWWrappers.aaApi_SetCurrentSession(Convert.ToUInt32(GlobalVars.SessionPointer));
+                sessionSet = PWWrappers.aaApi_SetCurrentSession(GlobalVars.SessionPointer);
 
 
                 try
@@ -102,7 +102,7 @@ public bool importZipBackGroundTask(DateTime dt)
            
 
             //If silent PW login is successful continue processing
-            if (hadSessionError == true)
+            if (sessionSet == true)
             {
 
                 // The run header (start time, mode, zip, datasource and workset) is logged first,

@@ -26,9 +26,9 @@ namespace BranoVex.ViewModels
                     // A numeric or other non-string cell value fails the conversion to string, and
                     // the catch swallows it, leaving the flag false and zipIndexOHDOTPIDVar
                     // unchanged.
-                    string testsssfggg = ws.Range("A1").Value();
+                    string indexPIDVar = ws.Range("A1").Value();
 
-                    if (string.IsNullOrEmpty(testsssfggg))
+                    if (string.IsNullOrEmpty(indexPIDVar))
                     {
                         // An empty cell means no stored identifier, so the current one is used.
                         zipIndexOHDOTPIDVar = OHDOTPIDVar;
@@ -36,7 +36,7 @@ namespace BranoVex.ViewModels
                     else
                     {
                         gotzipIndexPIDVar = true;
-                        zipIndexOHDOTPIDVar = testsssfggg;
+                        zipIndexOHDOTPIDVar = indexPIDVar;
                     }
 
 

@@ -510,10 +510,10 @@ namespace BranoVex.ViewModels
                         }
 
 
-                        var curDang = DateTime.Now;
+                        var now = DateTime.Now;
                         // The set name is made from the current tick count and the user ID, for
                         // example "638000000000000000_12_set", so each run gets a distinct name.
-                        string SetName = string.Format("{0}_{1}_set", curDang.Ticks, PWWrappers.aaApi_GetCurrentUserId());
+                        string SetName = string.Format("{0}_{1}_set", now.Ticks, PWWrappers.aaApi_GetCurrentUserId());
                         int SetNumber = -1;
                         int MemberNumber = -1;
                         int SetFolderID2 = -1;
@@ -672,22 +672,22 @@ namespace BranoVex.ViewModels
                 string[] values = refsSearched.Split(' ');
                 string value = "";
                 int i = 0;
-                int searchedfiles = -1;
+                int searchedrefs = -1;
                 bool parsestatus = false;
                 do
                 {
                     value = values[i];
-                    parsestatus = int.TryParse(value, out searchedfiles);
+                    parsestatus = int.TryParse(value, out searchedrefs);
                     i++;
                 } while (!parsestatus);
 
                 parsestatus = false;
                 
-                int searchedrefs = -1;
+                int searcheddocs = -1;
                 do
                 {
                     value = values[i];
-                    parsestatus = int.TryParse(value, out searchedrefs);
+                    parsestatus = int.TryParse(value, out searcheddocs);
                     i++;
                 } while (!parsestatus);
 
@@ -702,44 +702,44 @@ namespace BranoVex.ViewModels
                     i++;
                 } while (!parsestatus);
 
-                string messageLog = "Resovled " + resovedrefs.ToString() + " of " + searchedfiles.ToString() + " References across " + searchedrefs.ToString() + " documents";
-                Logger logGER = new Logger() { message = messageLog };
+                string messageLog = "Resovled " + resovedrefs.ToString() + " of " + searchedrefs.ToString() + " References across " + searcheddocs.ToString() + " documents";
+                Logger resLogger = new Logger() { message = messageLog };
                 // The result is a warning whenever resolved is below searched, for example
                 // "Resovled 8 of 10 References across 3 documents".
-                if(resovedrefs<searchedfiles)
+                if(resovedrefs<searchedrefs)
                 {
-                    logGER.BrushColor = Brushes.Orange;
-                    logGER.Type = LogTypes.Warning;
+                    resLogger.BrushColor = Brushes.Orange;
+                    resLogger.Type = LogTypes.Warning;
                 }
                 else
                 {
-                    logGER.BrushColor = Brushes.White;
-                    logGER.Type = LogTypes.Message;
+                    resLogger.BrushColor = Brushes.White;
+                    resLogger.Type = LogTypes.Message;
 
                 }
-                UpdateProgressBar(messageLog , logGER);
+                UpdateProgressBar(messageLog , resLogger);
             }
             if (linksSearched != "" && linksResoloved != "")
             {
                 string[] values = linksSearched.Split(' ');
                 string value = "";
                 int i = 0;
-                int searchedfiles = -1;
+                int searchedlinks = -1;
                 bool parsestatus = false;
                 do
                 {
                     value = values[i];
-                    parsestatus = int.TryParse(value, out searchedfiles);
+                    parsestatus = int.TryParse(value, out searchedlinks);
                     i++;
                 } while (!parsestatus);
 
                 parsestatus = false;
 
-                int searchedlinks = -1;
+                int searcheddocs = -1;
                 do
                 {
                     value = values[i];
-                    parsestatus = int.TryParse(value, out searchedlinks);
+                    parsestatus = int.TryParse(value, out searcheddocs);
                     i++;
                 } while (!parsestatus);
 
@@ -754,20 +754,20 @@ namespace BranoVex.ViewModels
                     i++;
                 } while (!parsestatus);
 
-                string messageLog = "Resovled " + resovedlinks.ToString() + " of " + searchedfiles.ToString() + " Links across " + searchedlinks.ToString() + " documents";
-                Logger logGER = new Logger() { message = messageLog };
-                if (resovedlinks < searchedfiles)
+                string messageLog = "Resovled " + resovedlinks.ToString() + " of " + searchedlinks.ToString() + " Links across " + searcheddocs.ToString() + " documents";
+                Logger resLogger = new Logger() { message = messageLog };
+                if (resovedlinks < searchedlinks)
                 {
-                    logGER.BrushColor = Brushes.Orange;
-                    logGER.Type = LogTypes.Warning;
+                    resLogger.BrushColor = Brushes.Orange;
+                    resLogger.Type = LogTypes.Warning;
                 }
                 else
                 {
-                    logGER.BrushColor = Brushes.White;
-                    logGER.Type = LogTypes.Message;
+                    resLogger.BrushColor = Brushes.White;
+                    resLogger.Type = LogTypes.Message;
 
                 }
-                UpdateProgressBar(messageLog , logGER);
+                UpdateProgressBar(messageLog , resLogger);
             }
 
 
@@ -818,22 +818,22 @@ namespace BranoVex.ViewModels
                 string[] values = refsSearched.Split(' ');
                 string value = "";
                 int i = 0;
-                int searchedfiles = -1;
+                int searchedrefs = -1;
                 bool parsestatus = false;
                 do
                 {
                     value = values[i];
-                    parsestatus = int.TryParse(value, out searchedfiles);
+                    parsestatus = int.TryParse(value, out searchedrefs);
                     i++;
                 } while (!parsestatus);
 
                 parsestatus = false;
 
-                int searchedrefs = -1;
+                int searcheddocs = -1;
                 do
                 {
                     value = values[i];
-                    parsestatus = int.TryParse(value, out searchedrefs);
+                    parsestatus = int.TryParse(value, out searcheddocs);
                     i++;
                 } while (!parsestatus);
 
@@ -849,7 +849,7 @@ namespace BranoVex.ViewModels
                 } while (!parsestatus);
 
                 fixedRefs = resovedrefs;
-                totalRefs = searchedfiles;
+                totalRefs = searchedrefs;
             }
         }
 

@@ -23,11 +23,11 @@ namespace BranoVex.ViewModels
                 if (Globals.GlobalVars.xlWorkBook != null)
                 {
                     bool foundSheet = false;
-                    bool foundList1 = false;
-                    bool foundList2 = false;
-                    bool foundList3 = false;
-                    bool foundList4 = false;
-                    bool foundList5 = false;
+                    bool headerMismatch = false;
+                    bool foundProjectFilesTable = false;
+                    bool foundProjectFoldersTable = false;
+                    bool foundFolderOwnersSheet = false;
+                    bool foundDGNInfoSheet = false;
                     for (int i = 1; i <= Globals.GlobalVars.xlWorkBook.Worksheets.Count; i++)
                     {
                         dynamic sheet = Globals.GlobalVars.xlWorkBook.Worksheets[i];
@@ -36,66 +36,64 @@ namespace BranoVex.ViewModels
                         if (sheet.Name == "Files")
                         {
                             foundSheet = true;
-                            // foundList1 is set on a mismatch, not on a match, so it means "some
-                            // header is wrong". A single differing header anywhere makes the whole
-                            // index invalid.
+                            // A single differing header anywhere makes the whole index invalid.
                             if (sheet.Cells[1, 1].Value == "RelativePath") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 2].Value == "Category") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 3].Value == "Discipline") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 4].Value == "Name") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             // The expected text is spelled "Extention", so a header spelled any
                             // other way fails the check.
                             if (sheet.Cells[1, 5].Value == "Extention") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 6].Value == "Type") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 7].Value == "Desc") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 8].Value == "XML Contents") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 9].Value == "File Title") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 10].Value == "File Comments") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 11].Value == "Page Num") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 12].Value == "SubPage Num") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 13].Value == "Sheet Title") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 14].Value == "# Missing Refs") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 15].Value == "# Broken Refs") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             // Excel collections are 1-based, so both loops run from 1 through
                             // Count inclusive.
                             for (int j = 1; j <= sheet.ListObjects.Count; j++)
                             {
                                 if (sheet.ListObjects[j].Name == "ProjectFiles")
                                 {
-                                    foundList2 = true;
+                                    foundProjectFilesTable = true;
                                     break;
                                 }
                             }
                         }
                         else if (sheet.Name == "FolderOwners")
                         {
-                            foundList4 = true;
+                            foundFolderOwnersSheet = true;
                             if (sheet.Cells[1, 1].Value == "RootSubFolderName") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 2].Value == "OwnerFullName") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             if (sheet.Cells[1, 3].Value == "OwnerShortName") { }
-                            else { foundList1 = true; }
+                            else { headerMismatch = true; }
                             for (int j = 1; j <= sheet.ListObjects.Count; j++)
                             {
                                 if (sheet.ListObjects[j].Name == "ProjectFolders")
                                 {
-                                    foundList3 = true;
+                                    foundProjectFoldersTable = true;
                                     break;
                                 }
                             }
@@ -104,7 +102,7 @@ namespace BranoVex.ViewModels
                         {
                             // Only the sheet's presence is checked for "DGNInfo". Its headers and
                             // tables are not examined.
-                            foundList5 = true;
+                            foundDGNInfoSheet = true;
                         }
                         // Disassociate Excel.
                         if (sheet != null)
@@ -117,8 +115,8 @@ namespace BranoVex.ViewModels
 
                     // foundSheet is reused here to mean "invalid": a required sheet or table is
                     // absent, or any header mismatched. For example, all four found flags set with
-                    // foundList1 still false gives false, so the method returns true.
-                    foundSheet = !(foundList2 && foundList4 && foundList3 && foundList5) || foundList1;
+                    // headerMismatch still false gives false, so the method returns true.
+                    foundSheet = !(foundProjectFilesTable && foundFolderOwnersSheet && foundProjectFoldersTable && foundDGNInfoSheet) || headerMismatch;
                     if (foundSheet)
                     {
                         return false;
@@ -134,9 +132,8 @@ namespace BranoVex.ViewModels
                     return false;
                 }
             }
-            catch (Exception E)
+            catch (Exception)
             {
-                var cds = E;
                 return false;
             }
         

@@ -66,9 +66,9 @@ namespace BranoVex.Views
 		{
 			// Direct cast, so a window DataContext that is not a MainWindowViewModel throws
 			// InvalidCastException before the dialog opens.
-			MainWindowViewModel view = (MainWindowViewModel)this.DataContext;
+			MainWindowViewModel viewModel = (MainWindowViewModel)this.DataContext;
 
-			ObservableCollection<RootSubFolder> ListItems = view.ReferenceFolders;
+			ObservableCollection<RootSubFolder> ListItems = viewModel.ReferenceFolders;
 
 			RefPriorityView refWindow = new RefPriorityView();
 
