@@ -78,7 +78,7 @@ namespace BranoVex.Models
 
                 string fileTitle = "", fileComments = "";
                 // On any failure both outputs are empty, so desc is a single space.
-                var r1 = getTileComments(f.FullName, out fileTitle, out fileComments);
+                getTileComments(f.FullName, out fileTitle, out fileComments);
                 string desc = fileTitle + " " + fileComments;
 
                 string xmlDesc = "";
@@ -173,7 +173,7 @@ namespace BranoVex.Models
                     string subName = PWWrappers.aaApi_DmsDataBufferGetStringProperty(subfolders, 12, i);
                     char delim = '\\';
                     var latestPath = new System.Text.StringBuilder(1024);
-                    var res = PWWrappers.aaApi_GetProjectNamePath2(subID, false, delim, latestPath, 1024);
+                    PWWrappers.aaApi_GetProjectNamePath2(subID, false, delim, latestPath, 1024);
                     string fullpath = latestPath.ToString() + "\\";
                     string relpath = "";
                     if (fullpath.ToUpper().Contains(pidfolderPath.ToUpper()))
@@ -243,7 +243,7 @@ namespace BranoVex.Models
                             char delim = '\\';
                             var latestPath = new System.Text.StringBuilder(1024);
                             // Unlike folder paths, document paths get no trailing backslash.
-                            var res = PWWrappers.aaApi_GetDocumentNamePath2(FolderID, docID, false, delim, latestPath, 1024);
+                            PWWrappers.aaApi_GetDocumentNamePath2(FolderID, docID, false, delim, latestPath, 1024);
                             string fullpath = latestPath.ToString();
 
                             string relpath = "";

@@ -694,7 +694,7 @@ namespace BranoVex.ViewModels
             int newFolderID;
             try
             {
-                int ret30 = ODOTPWWrappers.PWWrappers.aaApi_SelectStoragesForProject(parentFolderID);
+                ODOTPWWrappers.PWWrappers.aaApi_SelectStoragesForProject(parentFolderID);
                 // Storage is taken from the first row of the storage selection made for the
                 // parent.
                 int lStorageId = ODOTPWWrappers.PWWrappers.aaApi_GetStorageId(0);

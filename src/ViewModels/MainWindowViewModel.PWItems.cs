@@ -25,7 +25,6 @@ namespace BranoVex.ViewModels
             try
             {
                 //get root folder path
-                int retprojId = PWFolderID;
                 char pathdelimiter = '\\';
                 StringBuilder sbPath = new StringBuilder(1024);
                 string path = "";
@@ -37,7 +36,7 @@ namespace BranoVex.ViewModels
                 {
                     path = sbPath.ToString();
                     //check to see if a document already exists, also check to see if it isn't a sender
-                    int retnrDocuments = PWWrappers.aaApi_SelectDocumentsByProjectId(retprojId);
+                    int retnrDocuments = PWWrappers.aaApi_SelectDocumentsByProjectId(PWFolderID);
                     bool alreadyExistsFlag = false; // becuase we still want to loop through to see if sender file already exists
                     if (retnrDocuments > 0)
                     {
@@ -62,7 +61,7 @@ namespace BranoVex.ViewModels
                                         //upload file with overwritting option
                                         string newVersionDescription = "Version Created via BranoVex, import" + importSuffix;
                                         int newversionDocid = 0;
-                                        if (PWWrappers.aaApi_NewDocumentVersion(PWConstants.NewVersionCreationFlags.OriginalDocumentProperties | PWConstants.NewVersionCreationFlags.NewFile, retprojId, docId,
+                                        if (PWWrappers.aaApi_NewDocumentVersion(PWConstants.NewVersionCreationFlags.OriginalDocumentProperties | PWConstants.NewVersionCreationFlags.NewFile, PWFolderID, docId,
                                             null, newVersionDescription, ref newversionDocid))
                                         {//success
                                             resultLog = new Logger { Type = LogTypes.Message, BrushColor = Brushes.White, message = "    Replaced file in PW: " + path + "\\" + passedFileName };
@@ -79,7 +78,6 @@ namespace BranoVex.ViewModels
                                     }
 
                                     //copy file to filename given.
-                                    string source = SourcePath;
                                     //check to see if source path and passed file name check out
                                     if (Path.GetFileName(SourcePath).ToUpper() == passedFileName.ToUpper())
                                     {
@@ -105,7 +103,7 @@ namespace BranoVex.ViewModels
                                     // document file has to carry passedFileName.
                                     SourcePath = Path.GetDirectoryName(SourcePath) + "\\" + passedFileName;
                                     //now that we have the file name passed correctly lets attach it to the file
-                                    if (PWWrappers.aaApi_ChangeDocumentFile(retprojId, docId, SourcePath))
+                                    if (PWWrappers.aaApi_ChangeDocumentFile(PWFolderID, docId, SourcePath))
                                     {
                                         docid = docId;
                                         alreadyExists = true;
@@ -145,17 +143,13 @@ namespace BranoVex.ViewModels
                     int appId = PWWrappers.aaApi_GetFExtensionApplication(appName);
                     int fileBits32 = 0;
                     int docBits32 = 0;
-                    string passed_filename = SourcePath;
-                    string passed_title = passedFileName;
-                    string leafName = passed_title;
-                    string extraDir = Path.GetDirectoryName(path);
                     string versionDescription = null;
                     // The same 2048-character buffer is passed as the workset subscription XML,
                     // with its MaxCapacity as the size.
                     StringBuilder xmlWorksetSubscriptions = new StringBuilder(2048, 2048);
                     int status = 0;
-                    bool bcreateDocStatus = PWWrappers.aaApi_CreateDocument(ref returnId, PWFolderID, fileId, 0, 0, appId, fileBits32, docBits32, passed_filename, leafName,
-                                                                            passed_title, versionDescription, versionDescription, false, 2, xmlWorksetSubscriptions, xmlWorksetSubscriptions.MaxCapacity, ref status);
+                    bool bcreateDocStatus = PWWrappers.aaApi_CreateDocument(ref returnId, PWFolderID, fileId, 0, 0, appId, fileBits32, docBits32, SourcePath, passedFileName,
+                                                                            passedFileName, versionDescription, versionDescription, false, 2, xmlWorksetSubscriptions, xmlWorksetSubscriptions.MaxCapacity, ref status);
                     if (bcreateDocStatus)
                     {
                         docid = returnId;
@@ -604,10 +598,8 @@ namespace BranoVex.ViewModels
                         PWFolderPath = PWFolderID.ToString(); //something went wrong so just make path equal ID
                     }
                     int retErrFldr = 0;
-                    IntPtr ptstatus = new IntPtr();
-                    ptstatus = default(System.IntPtr);
                     // Zero pointers are passed for both callback arguments.
-                    bool retApiStatus = PWWrappers.aaApi_DeleteProject(PWFolderID, 0, (System.IntPtr)ptstatus, (System.IntPtr)ptstatus, ref retErrFldr);
+                    bool retApiStatus = PWWrappers.aaApi_DeleteProject(PWFolderID, 0, IntPtr.Zero, IntPtr.Zero, ref retErrFldr);
                     if (retApiStatus)
                     {
                         resultLog = new Logger { Type = LogTypes.Message, BrushColor = Brushes.White, message = "    Deleted Folder " + PWFolderPath };
@@ -616,7 +608,7 @@ namespace BranoVex.ViewModels
                     else
                     {
                         string errors = PWWrappers.aaApi_GetLastErrorDetail() + ", " + PWWrappers.aaApi_GetLastErrorMessage();
-                        resultLog = new Logger { Type = LogTypes.Error, BrushColor = Brushes.Red, message = "    Failed to delete Folder " + PWFolderPath + ", " + errors }; ;
+                        resultLog = new Logger { Type = LogTypes.Error, BrushColor = Brushes.Red, message = "    Failed to delete Folder " + PWFolderPath + ", " + errors };
                         return false;
                     }
                 }
