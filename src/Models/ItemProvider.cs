@@ -19,10 +19,10 @@ namespace BranoVex.Models
     {
         private const int DocPropID = 1;
         private const int DocPropDeletedFlag = 18;
-        private const int DocPropFilename = 21;
+        internal const int DocPropFilename = 21;
         private const int DocPropDescription = 22;
-        private const int DocPropGuid = 47;
-        private const int UserSettingCopyOutForEdit = 151;
+        internal const int DocPropGuid = 47;
+        internal const int UserSettingCopyOutForEdit = 151;
 
         /// <summary>
         /// Walks the whole tree eagerly and recursively, so the result holds every descendant. The
@@ -169,8 +169,8 @@ namespace BranoVex.Models
             {
                 for (int i = 0; i <= subfolderCount - 1; i++)
                 {
-                    int subID = PWWrappers.aaApi_DmsDataBufferGetNumericProperty(subfolders, 1, i);
-                    string subName = PWWrappers.aaApi_DmsDataBufferGetStringProperty(subfolders, 12, i);
+                    int subID = PWWrappers.aaApi_DmsDataBufferGetNumericProperty(subfolders, (int)ProjectNumericProperties.PROJECTID, i);
+                    string subName = PWWrappers.aaApi_DmsDataBufferGetStringProperty(subfolders, (int)ProjectStringProperties.PROJECTNAME, i);
                     char delim = '\\';
                     var latestPath = new System.Text.StringBuilder(1024);
                     PWWrappers.aaApi_GetProjectNamePath2(subID, false, delim, latestPath, 1024);

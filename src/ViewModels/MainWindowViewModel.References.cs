@@ -74,7 +74,7 @@ namespace BranoVex.ViewModels
                 // "MicroStation".
                 if (PWWrappers.aaApi_SelectApplication(Dgnappid) == 1)
                 {
-                   appstring = PWWrappers.aaApi_GetApplicationStringProperty(2, 0);
+                   appstring = PWWrappers.aaApi_GetApplicationStringProperty((int)ApplicationStringProperties.NAME, 0);
                 }
                 else
                 {
@@ -412,13 +412,13 @@ namespace BranoVex.ViewModels
 
             bool mychange = false;
 
-            // User numeric setting 151 is switched to 1 only if it is 0, and only for the copy-out
+            // The copy-out setting is switched to 1 only if it is 0, and only for the copy-out
             // step. The mychange flag makes sure a setting that was already on is left untouched.
-            int savedoption = ODOTPWWrappers.PWWrappers.aaApi_GetUserNumericSetting(151);
+            int savedoption = ODOTPWWrappers.PWWrappers.aaApi_GetUserNumericSetting(ItemProvider.UserSettingCopyOutForEdit);
             if (savedoption == 0)
             {
                 mychange = true;
-                ODOTPWWrappers.PWWrappers.aaApi_SetUserNumericSetting(151, 1);
+                ODOTPWWrappers.PWWrappers.aaApi_SetUserNumericSetting(ItemProvider.UserSettingCopyOutForEdit, 1);
             }
             foreach(var x in zipItems)
             {
@@ -439,7 +439,7 @@ namespace BranoVex.ViewModels
             }
             if(mychange)
             {
-                ODOTPWWrappers.PWWrappers.aaApi_SetUserNumericSetting(151, 0);
+                ODOTPWWrappers.PWWrappers.aaApi_SetUserNumericSetting(ItemProvider.UserSettingCopyOutForEdit, 0);
             }
 
 
@@ -486,7 +486,7 @@ namespace BranoVex.ViewModels
                     if (ODOTPWWrappers.PWWrappers.aaApi_SelectDocument(x.Value.PWFolderID, x.Value.PWDocID) == 1)
                     {
                         int CurrentReferenceCount = 0;
-                        Guid curGU = PWWrappers.aaApi_GetDocumentGuidProperty(47, 0);
+                        Guid curGU = PWWrappers.aaApi_GetDocumentGuidProperty(ItemProvider.DocPropGuid, 0);
                         IntPtr dmsDataBuff = PWWrappers.aaApi_GUIDSelectNestedReferencesDataBuffer(ref curGU, ReferenceListFlags.REFERENCELIST_ALLNESTED | ReferenceListFlags.REFERENCELIST_DIRECT | ReferenceListFlags.REFERENCELIST_INFO, 0);
                         int bufferCount = PWWrappers.aaApi_DmsDataBufferGetCount(dmsDataBuff);
                         PWWrappers.aaApi_DmsDataBufferFree(dmsDataBuff);
@@ -529,8 +529,8 @@ namespace BranoVex.ViewModels
 
                                     if (PWWrappers.aaApi_SelectDocument(int.Parse(curRef.childFolderID), int.Parse(curRef.childDocID)) == 1)
                                     {
-                                        Guid refGU = PWWrappers.aaApi_GetDocumentGuidProperty(47, 0);
-                                        string refDocType = PWWrappers.aaApi_GetDocumentStringProperty(21, 0);
+                                        Guid refGU = PWWrappers.aaApi_GetDocumentGuidProperty(ItemProvider.DocPropGuid, 0);
+                                        string refDocType = PWWrappers.aaApi_GetDocumentStringProperty(ItemProvider.DocPropFilename, 0);
 
                                         int specificRefType = 0;
                                         if (curRef.RefType == "")
