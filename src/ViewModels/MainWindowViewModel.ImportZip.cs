@@ -21,8 +21,6 @@ namespace BranoVex.ViewModels
 
         # region Methods
 
-
-
         /// <summary>
         /// 
         /// Main workhorse, processes the zip file import
@@ -95,12 +93,6 @@ namespace BranoVex.ViewModels
                 System.IO.File.WriteAllText(TempFolder + "\\PWSession.txt", GlobalVars.SessionPointer.ToString());
             }
 
-
-
-
-
-           
-
             //If silent PW login is successful continue processing
             if (sessionSet == true)
             {
@@ -170,8 +162,6 @@ namespace BranoVex.ViewModels
                                 }
                             }
 
-
-
                             //Reset progress bar
                             Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
@@ -207,10 +197,6 @@ namespace BranoVex.ViewModels
                             {
                                 hasErrors = true;
                             }
-
-
-
-
 
                             //Reset progress bar, make it move back and forth to start first task
                             Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -254,9 +240,6 @@ namespace BranoVex.ViewModels
                                     UpdateProgressBar(log1.message, log1, false, null);
                                 }
 
-
-
-
                                 // Deepest paths go first so each child folder is deleted before
                                 // its parent. For example, "A\B\C" (length 5) is removed before
                                 // "A\B" (length 3).
@@ -277,19 +260,6 @@ namespace BranoVex.ViewModels
 
                                     UpdateProgressBar(log1.message, log1, false, null);
                                 }
-
-
-
-
-
-
-
-
-
-
-
-
-
 
                             }
                             else
@@ -327,9 +297,6 @@ namespace BranoVex.ViewModels
                                 }
                             }
 
-
-
-
                             //Handle Zip File Import into 600-Contracts\04-Reference Only folder                        
                             if (addZiptoRefOnlyFolder)
                             {
@@ -339,9 +306,6 @@ namespace BranoVex.ViewModels
                                     hasErrors = true;
                                 }
                             }
-
-
-
 
                             //Fix PW References Directly
                             if (FixRefsDirect)
@@ -375,10 +339,6 @@ namespace BranoVex.ViewModels
 
                             }
 
-
-
-
-
                             if (isPWVersionGood == true)
                             {
                                 if (this.FixRefs)
@@ -393,8 +353,6 @@ namespace BranoVex.ViewModels
                                             refreshSubItems(rs);
                                         }
                                     }
-
-
 
                                     if (isFixDups)
                                     {
@@ -424,18 +382,11 @@ namespace BranoVex.ViewModels
                                             bool hadErrors = getDGNRefData();
                                         }
 
-
-
-
-
                                     }
                                     else
                                     {
                                         UpdateProgressBar(null, new Logger() { BrushColor = Brushes.White, message = "Option to Attempt to resolve duplicate file name references is checked off!", Type = LogTypes.Message }, false, null);
                                     }
-
-
-
 
                                     UpdateProgressBar("Running Scan ref on imported files...", new Logger() { message = "Running Scan ref on imported files...", BrushColor = Brushes.White, Type = LogTypes.Message }, false, null);
                                     // The reference scan runs whether or not duplicate resolution
@@ -453,30 +404,6 @@ namespace BranoVex.ViewModels
                             { 
                                 
                             }
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
-
 
                             //Get run time and signal process is over
                             TimeSpan dur = DateTime.Now - dt;
@@ -535,9 +462,6 @@ namespace BranoVex.ViewModels
                                 hasErrors = true;
                             }
 
-
-
-
                             //Delete temp folder
                             try
                             {
@@ -554,16 +478,6 @@ namespace BranoVex.ViewModels
                                 UpdateProgressBar("Failed to remove temp folders/files", new Logger() { Type = LogTypes.Error, BrushColor = Brushes.Red, message = "Failed to remove temp folders/files \n    " + e.Message.ToString() }, true, Brushes.Red);
                             }
 
-
-
-
-
-
-
-
-
-
-
                             // The status is shown again after cleanup, so the last visible message
                             // is the outcome. Both branches return true because the import
                             // finished, with or without errors.
@@ -571,8 +485,6 @@ namespace BranoVex.ViewModels
                             {
                                 string stop2 = "Successfully imported zip file! (Run Time: " + Math.Round(dur.TotalMinutes, 2).ToString() + " mins)";
                                 UpdateProgressBar(stop2, null, true, Brushes.Green);
-
-
 
                                 return true;
                             }
@@ -582,12 +494,6 @@ namespace BranoVex.ViewModels
                                 UpdateProgressBar(stop2, null, true, Brushes.Orange);
                                 return true;
                             }
-
-
-
-
-
-
 
                         }
                         else
@@ -601,8 +507,6 @@ namespace BranoVex.ViewModels
                             return false;
                         }
 
-
-
                     }
                     else
                     {
@@ -613,16 +517,12 @@ namespace BranoVex.ViewModels
                         return false;
                     }
 
-
-
                 }
                 else
                 {
                     return false;
                 }
 
-
-                
             }
             else
             {
@@ -633,8 +533,6 @@ namespace BranoVex.ViewModels
                 return false;
             }
         }
-
-
 
         /// <summary>
         /// 
@@ -773,10 +671,6 @@ namespace BranoVex.ViewModels
 
         }
 
-
-
-
-
         /// <summary>
         /// Unzips file to temp location
         /// </summary>
@@ -811,9 +705,6 @@ namespace BranoVex.ViewModels
             
 
         }
-
-
-
 
         public bool generateZipFoldersLists()
         {
@@ -872,8 +763,6 @@ namespace BranoVex.ViewModels
                 string msg = "Generated List of Folders to import...";
                 UpdateProgressBar(msg, new Logger() { Type = LogTypes.Message, message = msg, BrushColor = Brushes.White }, false, null);
 
-
-                
             }
             catch (Exception e)
             {
@@ -882,25 +771,9 @@ namespace BranoVex.ViewModels
                 // The lists are incomplete, so the import stops before anything is imported.
                 return false;
             }
-       
-
-
 
             return true;
         }
-
-
-
-
-
-
-
-
-
-
-
-
-
 
         #endregion
 

@@ -229,8 +229,6 @@ namespace BranoVex.ViewModels
                             {
                                 orgRootName = orgRelFileLoc;
                             }
-                            
-
 
                             // The first path segment names the zip root folder, and that name is
                             // matched case-insensitively. References whose root is not among
@@ -321,8 +319,6 @@ namespace BranoVex.ViewModels
                             prioritystr += "r:" + selectedPIDFolder + @"\" + curFolder + ";";
                         }
 
-
-
                         // A new Process is created for each rerun. Each one scans only this file
                         // (via -masters) in references mode, and writes to the same log path.
                         pp.Dispose();
@@ -398,8 +394,6 @@ namespace BranoVex.ViewModels
             return true;
 
         }
-
-
 
         /// <summary>
         /// Copies every created item out locally, points each fixable reference at the imported
@@ -769,8 +763,6 @@ namespace BranoVex.ViewModels
                 }
                 UpdateProgressBar(messageLog , resLogger);
             }
-
-
 
             if (importtoPW)
             {
