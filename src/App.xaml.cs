@@ -146,7 +146,7 @@ namespace BranoVex
                     Globals.GlobalVars.UserType = Globals.UserTypes.ExternaltoNorleLor;
                 }
             }
-            catch (Exception aE)
+            catch (Exception)
             {
                 Globals.GlobalVars.isNORVERIOInteral = false;
                 Globals.GlobalVars.UserType = Globals.UserTypes.ExternaltoNorleLor;

@@ -74,7 +74,7 @@ namespace BranoVex.ViewModels
                             destination.Close();
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     { }
                 }
                 else

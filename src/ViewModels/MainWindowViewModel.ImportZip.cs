@@ -379,7 +379,7 @@ namespace BranoVex.ViewModels
                                             string msg = "Duplicate DGN file names detected within selected Reference folders, running backgroud process (" + this.InstalledBentleyProducts[selectedProgramIndex].Name + ") on DGNs to obtain reference info...";
                                             UpdateProgressBar(msg, new Logger() { message = msg, BrushColor = Brushes.White, Type = LogTypes.Message }, false, null);
 
-                                            bool hadErrors = getDGNRefData();
+                                            getDGNRefData();
                                         }
 
                                     }

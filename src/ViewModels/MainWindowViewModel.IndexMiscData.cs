@@ -46,7 +46,7 @@ namespace BranoVex.ViewModels
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // ignored
             }
