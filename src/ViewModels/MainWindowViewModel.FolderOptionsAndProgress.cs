@@ -25,7 +25,7 @@ namespace BranoVex.ViewModels
             // populate subfolder import to options dropdownlist
             if (ValidPIDFolder && ValidZipFile)
             {
-                foreach (KeyValuePair<string, RootSubFolder> curSubFolderDictionary in ZipRootSubFolders2)
+                foreach (KeyValuePair<string, RootSubFolder> curSubFolderDictionary in ZipRootSubFoldersByName)
                 {
                     ObservableCollection<importToFolderOption> newFolderOptions = new ObservableCollection<importToFolderOption>();
 
@@ -85,7 +85,7 @@ namespace BranoVex.ViewModels
 
                 //Clear object and refill
                 ZipRootSubFolders.Clear();
-                foreach (KeyValuePair<string, RootSubFolder> curSubFolderDictionary in ZipRootSubFolders2)
+                foreach (KeyValuePair<string, RootSubFolder> curSubFolderDictionary in ZipRootSubFoldersByName)
                 {
                     ZipRootSubFolders.Add(curSubFolderDictionary.Value);
                 }

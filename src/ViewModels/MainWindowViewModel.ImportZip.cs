@@ -54,15 +54,15 @@ namespace BranoVex.ViewModels
                     string getPSession = TempFolder + "\\PWSession.txt";
                     if (System.IO.File.Exists(getPSession) == true)
                     {
-                        string test = System.IO.File.ReadAllText(getPSession);
+                        string sessionText = System.IO.File.ReadAllText(getPSession);
                         // Line breaks and spaces are stripped before the pointer text is parsed as
                         // an unsigned integer.
-                        test = test.Replace("\r", "");
-                        test = test.Replace("\n", "");
-                        test = test.Trim();
+                        sessionText = sessionText.Replace("\r", "");
+                        sessionText = sessionText.Replace("\n", "");
+                        sessionText = sessionText.Trim();
 
-                        uint user;
-                        if (uint.TryParse(test, out user) == true)
+                        uint session;
+                        if (uint.TryParse(sessionText, out session) == true)
                         {
                         }
                         else
@@ -554,10 +554,10 @@ namespace BranoVex.ViewModels
             List<int> importnumbers = new List<int>();
 
             // 000-Admin must already exist. Only ImportsInfo under it is created on demand.
-            int foldertemp = PWWrappers.aaApi_GetProjectIdByNamePath(this.selectedPIDFolder + "000-Admin");
+            int adminFolderID = PWWrappers.aaApi_GetProjectIdByNamePath(this.selectedPIDFolder + "000-Admin");
 
 
-            if (foldertemp > 0)
+            if (adminFolderID > 0)
             {
                 this.ImportfolderID = PWWrappers.aaApi_GetProjectIdByNamePath(importfolder);
                 if (this.ImportfolderID > 0)
@@ -572,7 +572,7 @@ namespace BranoVex.ViewModels
                     Logger log1;
                     // The new folder's id is written into ImportfolderID, so the check below
                     // covers both the found and the created case.
-                    this.ImportfolderID = createPWFolder("ImportsInfo", foldertemp, this.selectedPIDFolder + "000-Admin\\ImportsInfo\\", out log1);
+                    this.ImportfolderID = createPWFolder("ImportsInfo", adminFolderID, this.selectedPIDFolder + "000-Admin\\ImportsInfo\\", out log1);
                     UpdateProgressBar(log1.message, log1, false, null);
                 }
 
@@ -599,15 +599,15 @@ namespace BranoVex.ViewModels
                                     // "x_ImportLog_import07.txt" gives "import07.txt", then "07",
                                     // then 7. If that part has no digit, Int32.Parse gets an empty
                                     // string and throws.
-                                    string filename = (new string(l[l.Count() - 1].Where(c => char.IsDigit(c)).ToArray()));
-                                    importnumbers.Add(Int32.Parse(filename));
+                                    string importDigits = (new string(l[l.Count() - 1].Where(c => char.IsDigit(c)).ToArray()));
+                                    importnumbers.Add(Int32.Parse(importDigits));
 
                                 }
                                 else if (name.ToUpper().Contains("SCANREFSLOG"))
                                 {
                                     string[] l = name.Split('_');
-                                    string filename = (new string(l[l.Count() - 1].Where(c => char.IsDigit(c)).ToArray()));
-                                    importnumbers.Add(Int32.Parse(filename));
+                                    string importDigits = (new string(l[l.Count() - 1].Where(c => char.IsDigit(c)).ToArray()));
+                                    importnumbers.Add(Int32.Parse(importDigits));
                                 }
                             }
                             else
@@ -711,7 +711,7 @@ namespace BranoVex.ViewModels
             try
             {
 
-                foreach(KeyValuePair<string,RootSubFolder> kvp in this.ZipRootSubFolders2)
+                foreach(KeyValuePair<string,RootSubFolder> kvp in this.ZipRootSubFoldersByName)
                 {
                     // Subfolder lists are cleared and the per-file flags reset, so a repeated run
                     // on the same zip starts from empty lists.
@@ -725,17 +725,17 @@ namespace BranoVex.ViewModels
                 }
 
 
-                Dictionary<string, string> temp2 = new Dictionary<string, string>();
+                Dictionary<string, string> addedPaths = new Dictionary<string, string>();
                 foreach (KeyValuePair<string,FileItem> kvp in this.zipItems)
                 {
                     // Each directory path is split into segments. The first segment is the root
                     // folder key, and only the deeper paths are added as subfolders of that root.
                     // For example, "A\B\C\f.dgn" adds "A\B" and "A\B\C" under root "A".
-                    string[] temp = Path.GetDirectoryName(kvp.Value.RelPath).Split('\\');
+                    string[] segments = Path.GetDirectoryName(kvp.Value.RelPath).Split('\\');
 
                     string path = "";
 
-                    foreach (string n in temp)
+                    foreach (string n in segments)
                     {
                         // Only the first segment starts the path, even where a nested folder
                         // has the root's name.
@@ -748,13 +748,13 @@ namespace BranoVex.ViewModels
                             path = path + "\\" + n;
                             // Paths are deduplicated by their upper-case form across the whole
                             // zip, so a folder shared by many files is added only once.
-                            if (temp2.ContainsKey(path.ToUpper()) == false)
+                            if (addedPaths.ContainsKey(path.ToUpper()) == false)
                             {
-                                temp2.Add(path.ToUpper(), path);
+                                addedPaths.Add(path.ToUpper(), path);
                                 // The root key is looked up in upper case. A root segment without
-                                // a matching entry in ZipRootSubFolders2 throws here and is caught
-                                // below.
-                                this.ZipRootSubFolders2[temp[0].ToUpper()].subFolders.Add(new FolderItem() { RelPath = path, Name = n });
+                                // a matching entry in ZipRootSubFoldersByName throws here and is
+                                // caught below.
+                                this.ZipRootSubFoldersByName[segments[0].ToUpper()].subFolders.Add(new FolderItem() { RelPath = path, Name = n });
                             }
                         }
                     }

@@ -43,7 +43,7 @@ namespace BranoVex.ViewModels
 
         public Dictionary<string, FileItem> zipItems { get; set; } = new Dictionary<string, FileItem>();
         public Dictionary<string, FileItem> IndexItems { get; set; } = new Dictionary<string, FileItem>();
-        public Dictionary<string, RootSubFolder> ZipRootSubFolders2 { get; set; } = new Dictionary<string, RootSubFolder>();
+        public Dictionary<string, RootSubFolder> ZipRootSubFoldersByName { get; set; } = new Dictionary<string, RootSubFolder>();
         public Dictionary<string, RootSubFolder> IndexRootSubFolders { get; set; } = new Dictionary<string, RootSubFolder>();
         public Dictionary<string, RootSubFolder> PWRootSubFolders { get; set; } = new Dictionary<string, RootSubFolder>();
         public Dictionary<string, FolderOwner> IndexRootSubFolderOwners { get; set; } = new Dictionary<string, FolderOwner>();

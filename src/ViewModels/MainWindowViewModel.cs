@@ -45,7 +45,7 @@ namespace BranoVex.ViewModels
                 }
                 tEntries.Clear();
 
-                foreach (var item in ZipRootSubFolders2)
+                foreach (var item in ZipRootSubFoldersByName)
                 {
                     tEntries.Add(item.Key);
                     // Child collections are emptied before the folders are dropped, in case other
@@ -57,7 +57,7 @@ namespace BranoVex.ViewModels
                 }
                 foreach (var t in tEntries)
                 {
-                    ZipRootSubFolders2.Remove(t);
+                    ZipRootSubFoldersByName.Remove(t);
                 }
                 // Removed first, so that verifying again does not run the handler twice for each
                 // change to ZipRootSubFolders.
@@ -199,7 +199,7 @@ namespace BranoVex.ViewModels
                             //split filepath on backslash to get rootfolder name
                             string[] rootSplit = correctedRelPath.Split('\\');
                             // add item to rootsub folder dic if it's not already in it
-                            if (!ZipRootSubFolders2.ContainsKey(rootSplit[0].ToUpper()))
+                            if (!ZipRootSubFoldersByName.ContainsKey(rootSplit[0].ToUpper()))
                             {
                                 RootSubFolder nRootFolder = new RootSubFolder();
                                 nRootFolder.folderName = rootSplit[0]; // sets rootfold name
@@ -269,11 +269,11 @@ namespace BranoVex.ViewModels
                                     nRootFolder.isImportFolder = true;
                                 }
                                 // add item to root folder dict
-                                ZipRootSubFolders2.Add(rootSplit[0].ToUpper(), nRootFolder);
+                                ZipRootSubFoldersByName.Add(rootSplit[0].ToUpper(), nRootFolder);
                             }
 
                             //add item to  rootsubfolder subitems
-                            ZipRootSubFolders2[rootSplit[0].ToUpper()].subItems.Add(newItem.RelPath.ToUpper(), newItem);
+                            ZipRootSubFoldersByName[rootSplit[0].ToUpper()].subItems.Add(newItem.RelPath.ToUpper(), newItem);
                         }
 
 
@@ -307,7 +307,7 @@ namespace BranoVex.ViewModels
                                     });
                                     ValidZipFile = false;
                                     zipItems.Clear();
-                                    ZipRootSubFolders2.Clear();
+                                    ZipRootSubFoldersByName.Clear();
 
                                     IndexItems.Clear();
                                     IndexRootSubFolders.Clear();
@@ -385,7 +385,7 @@ namespace BranoVex.ViewModels
                             bIndexExists = false;
                             ValidZipFile = false;
                             zipItems.Clear();
-                            ZipRootSubFolders2.Clear();
+                            ZipRootSubFoldersByName.Clear();
 
                             IndexItems.Clear();
                             IndexRootSubFolders.Clear();
@@ -411,7 +411,7 @@ namespace BranoVex.ViewModels
                         bIndexExists = false;
                         ValidZipFile = false;
                         zipItems.Clear();
-                        ZipRootSubFolders2.Clear();
+                        ZipRootSubFoldersByName.Clear();
 
                         IndexItems.Clear();
                         IndexRootSubFolders.Clear();
@@ -436,7 +436,7 @@ namespace BranoVex.ViewModels
                         bIndexExists = false;
                         ValidZipFile = false;
                         zipItems.Clear();
-                        ZipRootSubFolders2.Clear();
+                        ZipRootSubFoldersByName.Clear();
 
                         IndexItems.Clear();
                         IndexRootSubFolders.Clear();
@@ -451,7 +451,7 @@ namespace BranoVex.ViewModels
 
                     bool bContainsInvalidZipFolder = false;
                     //compare RootFolder Owners with OwnerID within IndexRootFolders
-                    foreach (var rtFolder in ZipRootSubFolders2)
+                    foreach (var rtFolder in ZipRootSubFoldersByName)
                     {
                         // A root folder is matched to its owner by its full upper-cased name. This
                         // assumes the keys in IndexRootSubFolderOwners are upper-cased in the same
@@ -586,7 +586,7 @@ namespace BranoVex.ViewModels
                         // import.
                         ValidZipFile = false;
                         zipItems.Clear();
-                        ZipRootSubFolders2.Clear();
+                        ZipRootSubFoldersByName.Clear();
 
                         IndexItems.Clear();
                         IndexRootSubFolders.Clear();
